@@ -7,7 +7,6 @@ using VideoOS.Platform.Client;
 using VideoOS.Platform.Messaging;
 using System.Xml;
 using CaltaTor.Background;
-using CaltaTor.Alarm;
 
 namespace CaltaTor.Client
 {
