@@ -10,8 +10,8 @@ namespace VideoViewer
 {
     /// <summary>
     /// Items sorted by their own CompareTo; SortedSet drops any new item that compares equal to one
-    /// already held, so two items with the same ordinal id, or two unnumbered items with the same
-    /// name, keep only the first added.
+    /// already held, so two numbered items with the same ordinal id, or two alphanumeric items with
+    /// the same id and name, keep only the first added.
     /// </summary>
     class CMilestoneItemList:SortedSet<CMilestoneItemList.OrdinalItem>
     {
@@ -36,9 +36,14 @@ namespace VideoViewer
             public NumberedItem(Item item, int nOrdinalId) : base(item, nOrdinalId) { }
             override public int CompareTo(Object obj)
             {
-                // Orders by ordinal id only, so a NumberedItem with the same number as another
-                // entry is treated as a duplicate and not added.
-                return (this.nOrdinalId - (obj as OrdinalItem).nOrdinalId);
+                // Orders by ordinal id, before unnumbered entries as AlphanumItem does, so a
+                // NumberedItem with the same number as another entry is treated as a duplicate
+                // and not added.
+                OrdinalItem another = obj as OrdinalItem;
+                if (another.nOrdinalId > 0)
+                    return this.nOrdinalId - another.nOrdinalId;
+                else
+                    return -this.nOrdinalId;
             }
         }
         public class AlphanumItem : OrdinalItem
@@ -48,12 +53,12 @@ namespace VideoViewer
             {
                 OrdinalItem another;
                 another = obj as OrdinalItem;
-                // Numbered entries (id > 0) come before unnumbered ones; two unnumbered entries
-                // fall back to name order.
+                // Numbered entries (id > 0) come before unnumbered ones; two unnumbered entries,
+                // or two with the same id, fall back to name order.
                 if (this.nOrdinalId > 0)
                 {
                     if (another.nOrdinalId > 0)
-                        return this.nOrdinalId - another.nOrdinalId;
+                        return this.nOrdinalId != another.nOrdinalId ? this.nOrdinalId - another.nOrdinalId : this.item.Name.CompareTo(another.item.Name);
                     else
                         return -this.nOrdinalId;
                 }
@@ -261,7 +266,7 @@ namespace VideoViewer
                     {
                         // nFolderNumber is the numeric name of the enclosing folder, or -1 (or 0
                         // before any folder is entered), so all items in folder "12" share id 12
-                        // and only the first of them survives the set's duplicate check.
+                        // and are told apart by name.
                         this.Add(new AlphanumItem(item, nFolderNumber));
                         // When over the limit, the last entry in sort order is dropped, so the set
                         // keeps the lowest-sorting m_nMaxItemCount items; 0 means no limit.
@@ -279,6 +284,7 @@ namespace VideoViewer
                         if (item.FQID.Kind == Kind.Server || item.FQID.Kind == Kind.Folder || item.FQID.Kind == kind )
                         {
                             int nValue;
+                            int nParentNumber = nFolderNumber;
                             if (!int.TryParse(item.Name, out nValue))
                                 nFolderNumber = -1;
                             else
@@ -287,9 +293,9 @@ namespace VideoViewer
 
                             List<Item> aChildren = item.GetChildren();
                             recursiveElementsChildren(aChildren, kind);
-                            // Reset after the subtree so siblings outside a numbered folder are
-                            // not given its number.
-                            nFolderNumber = -1;
+                            // Back to the enclosing folder's number after the subtree, so siblings
+                            // outside a numbered folder are not given its number.
+                            nFolderNumber = nParentNumber > 0 ? nParentNumber : -1;
                         }
                     }
                 }
@@ -393,9 +399,9 @@ namespace VideoViewer
                 {
                     if (m.Groups[i].Success)
                     {
-                        // int.Parse throws on a non-numeric or overflowing capture; the exception
-                        // ends the collection and is caught and printed in init.
-                        return int.Parse(m.Groups[i].ToString());
+                        // A non-numeric or overflowing capture leaves the item unnumbered.
+                        int nOrdinalId;
+                        return int.TryParse(m.Groups[i].ToString(), out nOrdinalId) ? nOrdinalId : -1;
                     }
                 }
             }

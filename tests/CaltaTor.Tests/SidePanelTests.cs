@@ -112,10 +112,14 @@ namespace CaltaTor.Tests
         }
 
         [Fact]
-        public void OpeningWithNoViewGroupFails()
+        public void OpeningWithNoViewGroupFailsAndWithOnlyReadOnlyOnesOffersNone()
         {
             MIPException e = Assert.Throws<MIPException>(() => Open("<Item Name='Main window' Kind='Window' Folder='No'/>"));
             Assert.Equal("You do not have access to any groups?", e.Message);
+
+            Stop();
+            Open("<Item Name='Shared' Kind='View' Folder='UserDefined'><Property Key='ReadOnly' Value='True'/></Item>");
+            Assert.Empty(Find<ComboBox>("comboViewGroup").Items);
         }
 
         [Fact]
@@ -252,6 +256,11 @@ namespace CaltaTor.Tests
             Assert.Equal("<landanix><port>6001</port><TestInfo>True</TestInfo></landanix>", Configuration.Instance.GetOptionsConfiguration(CaltaTorDefinition.CaltaTorId, true).OuterXml);
             Assert.Equal("6001", Find<MaskedTextBox>("textBoxPort").Text);
             Assert.True(Find<CheckBox>("checkBoxTest").Checked);
+
+            Find<MaskedTextBox>("textBoxPort").Text = "";
+            Find<Button>("butApplyPort").PerformClick();
+            Restart();
+            Assert.Equal("6001", Find<MaskedTextBox>("textBoxPort").Text);
         }
     }
 }

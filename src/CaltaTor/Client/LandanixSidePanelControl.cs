@@ -549,7 +549,10 @@ namespace CaltaTor.Client
                     }
                 }
             }
-            comboViewGroup.SelectedIndex = 0;
+            if (comboViewGroup.Items.Count > 0)
+            {
+                comboViewGroup.SelectedIndex = 0;
+            }
 
             for (int i = 10; i < 100; i += 10)
             {
@@ -966,7 +969,11 @@ namespace CaltaTor.Client
         {
             XmlNode xmlLandanix = Configuration.Instance.GetOptionsConfiguration(CaltaTorDefinition.CaltaTorId, true);
 
-            SetXmlElement(xmlLandanix, "port", textBoxPort.Text);
+            int iPort;
+            if (int.TryParse(textBoxPort.Text, out iPort))
+            {
+                SetXmlElement(xmlLandanix, "port", textBoxPort.Text);
+            }
             SetXmlElement(xmlLandanix, "TestInfo", checkBoxTest.Checked.ToString());
 
             Configuration.Instance.SaveOptionsConfiguration(CaltaTorDefinition.CaltaTorId, true, xmlLandanix);
