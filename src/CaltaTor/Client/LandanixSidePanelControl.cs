@@ -493,7 +493,7 @@ namespace CaltaTor.Client
         public LandanixSidePanelControl()
         {
             InitializeComponent();
-            int iPort = 5712;
+            int iPort = CaltaTorDefinition.nDefaultPort;
             XmlNode xmlLandanix = Configuration.Instance.GetOptionsConfiguration(CaltaTorDefinition.CaltaTorId, true);
             if (xmlLandanix != null)
             {
@@ -571,12 +571,12 @@ namespace CaltaTor.Client
 
             StringAndId o3 = new StringAndId();
             o3.sText = "Just activate preset";
-            o3.sId = "JustActivatePreset";
+            o3.sId = ViewJustPreset.ClassName;
             comboClassName.Items.Add(o3);
 
             StringAndId o4 = new StringAndId();
             o4.sText = "Alarme 3,1,1,1 ";
-            o4.sId = "AlarmeIxmerix1";
+            o4.sId = AlarmeIxmerix.ClassName;
             comboClassName.Items.Add(o4);
 
             StringAndId o5 = new StringAndId();
@@ -893,10 +893,10 @@ namespace CaltaTor.Client
                 {
                     ((Item)m_currentView).Properties.Remove("LandanixPaneId");
                     ((Item)m_currentView).Properties.Add("LandanixPaneId", comboPaneAdd.SelectedItem.ToString());
-                    if (sClassName.Equals("AlarmeIxmerix1"))
+                    if (sClassName.Equals(AlarmeIxmerix.ClassName))
                     {
                         ComboBox[] comBoxs = { comboAlarmFilter1From, comboAlarmFilter1To, comboAlarmFilter2From, comboAlarmFilter2To };
-                        for (int i = 0; i < 4; i++)
+                        for (int i = 0; i < comBoxs.Length; i++)
                         {
                             if (comBoxs[i].SelectedItem != null)
                             {
@@ -912,17 +912,17 @@ namespace CaltaTor.Client
                     ((Item)m_currentView).Properties["EnablePreset"] = checkEnablePresets.Checked.ToString();
                 }
                 m_currentView.Save();
-                EnvironmentManager.Instance.PostMessage(new VideoOS.Platform.Messaging.Message( "PropertyChangeEvent", new PropertyChangeEvent() { sLandanixProperty = sClassName }));
+                EnvironmentManager.Instance.PostMessage(new VideoOS.Platform.Messaging.Message(PropertyChangeEvent.CMD, new PropertyChangeEvent() { sLandanixProperty = sClassName }));
             }
         }
 
         private void OnComboClassName_SelectedIndexChanged(object sender, EventArgs e)
         {
-            if (comboClassName.SelectedItem != null && ((StringAndId)(comboClassName.SelectedItem)).sId == "AlarmeIxmerix1")
+            if (comboClassName.SelectedItem != null && ((StringAndId)(comboClassName.SelectedItem)).sId == AlarmeIxmerix.ClassName)
             {
                 ComboBox[] comBoxs = { comboAlarmFilter1From, comboAlarmFilter1To, comboAlarmFilter2From, comboAlarmFilter2To };
 
-                for (int i = 0; i < 4; i++)
+                for (int i = 0; i < comBoxs.Length; i++)
                 {
                     string sProperty;
                     int iItem;
@@ -940,7 +940,7 @@ namespace CaltaTor.Client
                 panelAlarm.Visible = false;
                 panelAlarm.Enabled = false;
             }
-            if (comboClassName.SelectedItem != null && ((StringAndId)(comboClassName.SelectedItem)).sId == "JustActivatePreset")
+            if (comboClassName.SelectedItem != null && ((StringAndId)(comboClassName.SelectedItem)).sId == ViewJustPreset.ClassName)
             {
                 checkEnablePresets.Visible = false;
             }
@@ -977,7 +977,7 @@ namespace CaltaTor.Client
             SetXmlElement(xmlLandanix, "TestInfo", checkBoxTest.Checked.ToString());
 
             Configuration.Instance.SaveOptionsConfiguration(CaltaTorDefinition.CaltaTorId, true, xmlLandanix);
-            EnvironmentManager.Instance.PostMessage(new VideoOS.Platform.Messaging.Message("PropertyChangeEvent", new PropertyChangeEvent() { sLandanixProperty = "xmlLandanix" }));
+            EnvironmentManager.Instance.PostMessage(new VideoOS.Platform.Messaging.Message(PropertyChangeEvent.CMD, new PropertyChangeEvent() { sLandanixProperty = "xmlLandanix" }));
         }
     }
 }
