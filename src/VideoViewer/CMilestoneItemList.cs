@@ -51,8 +51,7 @@ namespace VideoViewer
             public AlphanumItem(Item item, int nOrdinalId = -1) : base(item, nOrdinalId) { }
             override public int CompareTo(Object obj)
             {
-                OrdinalItem another;
-                another = obj as OrdinalItem;
+                OrdinalItem another = obj as OrdinalItem;
                 // Numbered entries (id > 0) come before unnumbered ones; two unnumbered entries,
                 // or two with the same id, fall back to name order.
                 if (this.nOrdinalId > 0)
@@ -272,7 +271,7 @@ namespace VideoViewer
                         // keeps the lowest-sorting m_nMaxItemCount items; 0 means no limit.
                         if (m_nMaxItemCount > 0 && this.Count > m_nMaxItemCount)
                         {
-                            this.Remove(this.ElementAt<CMilestoneItemList.OrdinalItem>(Count - 1));
+                            this.Remove(this.ElementAt(Count - 1));
                         }
                     }
                     // Camera Folders are children to Camera Folder Server
@@ -326,7 +325,7 @@ namespace VideoViewer
 
                             if (m_nMaxItemCount > 0 && this.Count > m_nMaxItemCount)
                             {
-                                this.Remove(this.ElementAt<CMilestoneItemList.OrdinalItem>(Count - 1));
+                                this.Remove(this.ElementAt(Count - 1));
                             }
                         }
                     }
@@ -361,11 +360,10 @@ namespace VideoViewer
                         Match match = regex.Match(item.Name);
                         if (match.Success)
                         {
-                            int nOrdinalId;
                             // The first successful capture group gives the ordinal id; a pattern
                             // with no groups or no numeric match leaves the item alphanumeric and
                             // numbered later.
-                            nOrdinalId = GetOrdinalId(match);
+                            int nOrdinalId = GetOrdinalId(match);
                             if (nOrdinalId > 0)
                                 this.Add(new NumberedItem(item, nOrdinalId));
                             else
@@ -373,7 +371,7 @@ namespace VideoViewer
 
                             if (m_nMaxItemCount > 0 && this.Count > m_nMaxItemCount)
                             {
-                                this.Remove(this.ElementAt<CMilestoneItemList.OrdinalItem>(Count - 1));
+                                this.Remove(this.ElementAt(Count - 1));
                             }
                         }
                     }

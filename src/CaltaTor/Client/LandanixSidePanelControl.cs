@@ -518,14 +518,14 @@ namespace CaltaTor.Client
             }
             foreach (ConfigItem op in items)
             {
-                if (((Item)op).FQID.Kind == Kind.View)
+                if (op.FQID.Kind == Kind.View)
                 {                  
                     int conte = 0;
-                    foreach (ConfigItem oc in ((Item)op).GetChildren())
+                    foreach (ConfigItem oc in op.GetChildren())
                     {
                         GroupAndView gOAv = new GroupAndView();
-                        gOAv.sGroup = ((Item)op).Name;
-                        gOAv.sView = ((Item)oc).Name;
+                        gOAv.sGroup = op.Name;
+                        gOAv.sView = oc.Name;
 
                         comboViewGroup.Items.Add(gOAv);
                         conte++;
@@ -534,14 +534,14 @@ namespace CaltaTor.Client
                     {
                         bool bTotalAccessToGroup = true;
                         string st;
-                        if (((Item)op).Properties.TryGetValue("ReadOnly", out st) && st.Equals("True", StringComparison.OrdinalIgnoreCase))
+                        if (op.Properties.TryGetValue("ReadOnly", out st) && st.Equals("True", StringComparison.OrdinalIgnoreCase))
                         {
                             bTotalAccessToGroup = false;
                         }
                         if (bTotalAccessToGroup)
                         {
                             GroupAndView gOAv = new GroupAndView();
-                            gOAv.sGroup = ((Item)op).Name;
+                            gOAv.sGroup = op.Name;
                             gOAv.sView = "DBM6000";
 
                             comboViewGroup.Items.Add(gOAv);
@@ -611,10 +611,8 @@ namespace CaltaTor.Client
 
         private object ViewChangedHandler(VideoOS.Platform.Messaging.Message message, FQID s, FQID r)
         {
-            {
-                m_currentView = message.Data as ViewAndLayoutItem;
-                UpdateIndexes();
-            }
+            m_currentView = message.Data as ViewAndLayoutItem;
+            UpdateIndexes();
             return null;
         }
 
@@ -633,12 +631,12 @@ namespace CaltaTor.Client
             {
                 comboPaneAdd.SelectedItem = null;
                 string st;
-                if (((Item)m_currentView).Properties.TryGetValue("LandanixPaneId", out st))
+                if (m_currentView.Properties.TryGetValue("LandanixPaneId", out st))
                 {
                     comboPaneAdd.SelectedItem = st;
                 }
                 comboClassName.SelectedItem = null;
-                if (((Item)m_currentView).Properties.TryGetValue("LandanixClassName", out st))
+                if (m_currentView.Properties.TryGetValue("LandanixClassName", out st))
                 {
                     foreach (StringAndId si in comboClassName.Items)
                     {
@@ -649,7 +647,7 @@ namespace CaltaTor.Client
                         }
                     }
                 }
-                if (!((Item)m_currentView).Properties.TryGetValue("EnablePreset", out st) || st.Equals("True"))
+                if (!m_currentView.Properties.TryGetValue("EnablePreset", out st) || st.Equals("True"))
                 {
                     checkEnablePresets.Checked = true;
                 }
@@ -657,7 +655,7 @@ namespace CaltaTor.Client
                 {
                     checkEnablePresets.Checked = false;
                 }
-                textBoxLayoutName.Text = ((Item)m_currentView).Name;
+                textBoxLayoutName.Text = m_currentView.Name;
             }
         }
         static ViewAndLayoutItem currentView;
@@ -711,7 +709,7 @@ namespace CaltaTor.Client
         {
             if (m_currentView != null)
             {
-                List<Item> children = ((Item)m_currentView).GetChildren();
+                List<Item> children = m_currentView.GetChildren();
                 Guid gId = Guid.Empty;
                 int ind = 0;
                 string st;
@@ -730,21 +728,18 @@ namespace CaltaTor.Client
         }
         private string JustGetAnyCamera(List<Item> items)
         {
-            string sRes;
             foreach (Item iChild in items)
             {
                 if (iChild.FQID.Kind == Kind.Camera && iChild.FQID.FolderType == FolderType.No)
                 {
-                    sRes = iChild.FQID.ObjectId.ToString();
-                    return sRes;
+                    return iChild.FQID.ObjectId.ToString();
                 }
                 else if (iChild.FQID.Kind == Kind.Server || iChild.FQID.Kind == Kind.Camera || iChild.FQID.Kind == Kind.Folder)
                 {
                     string sChild = JustGetAnyCamera(iChild.GetChildren());
                     if (sChild != "")
                     {
-                        sRes = sChild;
-                        return sRes;
+                        return sChild;
                     }
                 }
             }
@@ -760,12 +755,12 @@ namespace CaltaTor.Client
                 List<Item> viewGroups = ClientControl.Instance.GetViewGroupItems();
                 foreach (ConfigItem op in viewGroups)
                 {
-                    if (((Item)op).Name == ((GroupAndView)(comboViewGroup.SelectedItem)).sGroup)
+                    if (op.Name == ((GroupAndView)(comboViewGroup.SelectedItem)).sGroup)
                     {
                         oOwner = op;
-                        foreach (ConfigItem oc in ((Item)op).GetChildren())
+                        foreach (ConfigItem oc in op.GetChildren())
                         {
-                            if (((Item)oc).Name == ((GroupAndView)(comboViewGroup.SelectedItem)).sView)
+                            if (oc.Name == ((GroupAndView)(comboViewGroup.SelectedItem)).sView)
                             {
                                 vi = oc;
                                 break;
@@ -782,7 +777,7 @@ namespace CaltaTor.Client
                 {
                     return;
                 }
-                List<Item> children = ((Item)vi).GetChildren();
+                List<Item> children = vi.GetChildren();
                 switch (this.listBoxType.SelectedIndex)
                 {
                     case -1:
@@ -799,11 +794,11 @@ namespace CaltaTor.Client
                             rRec[3] = new Rectangle(0, iGeometry * 2, iGeometry, iGeometry);
                             rRec[4] = new Rectangle(iGeometry, iGeometry * 2, iGeometry, iGeometry);
                             rRec[5] = new Rectangle(iGeometry * 2, iGeometry * 2, iGeometry, iGeometry);
-                            ViewAndLayoutItem oRecent = ((ViewAndLayoutItem)(vi.AddChild("Alarmes", Kind.View, FolderType.No)));
+                            ViewAndLayoutItem oRecent = (ViewAndLayoutItem)vi.AddChild("Alarmes", Kind.View, FolderType.No);
                             oRecent.Layout = rRec;
-                            ((Item)oRecent).Properties["Created"] = DateTime.Now.ToLongDateString();
-                            ((Item)oRecent).Properties["LandanixLayout"] = "xy111323313233";
-                            ((Item)oRecent).Properties["LandanixViewType"] = "Alarm1+2+3";
+                            oRecent.Properties["Created"] = DateTime.Now.ToLongDateString();
+                            oRecent.Properties["LandanixLayout"] = "xy111323313233";
+                            oRecent.Properties["LandanixViewType"] = "Alarm1+2+3";
                             oRecent.Save();
                             oOwner.PropertiesModified();
 
@@ -813,13 +808,13 @@ namespace CaltaTor.Client
                             {
                                 fWindow = ilWindows[0].FQID;
                             }
-                            EnvironmentManager.Instance.SendMessage(new VideoOS.Platform.Messaging.Message("SmartClient.MultiWindowCommand", new MultiWindowCommandData() { MultiWindowCommand = "SetViewInWindow", View = ((Item)oRecent).FQID, Window = fWindow }));
+                            EnvironmentManager.Instance.SendMessage(new VideoOS.Platform.Messaging.Message("SmartClient.MultiWindowCommand", new MultiWindowCommandData() { MultiWindowCommand = "SetViewInWindow", View = oRecent.FQID, Window = fWindow }));
                             break;
                         }
                     case -2:
                         {
                             int icoord = 0;
-                            while (FindName("Speed gates-" + (icoord).ToString(), children) != null)
+                            while (FindName("Speed gates-" + icoord.ToString(), children) != null)
                             {
                                 icoord++;
                             }
@@ -835,10 +830,10 @@ namespace CaltaTor.Client
                             rRec[8] = new Rectangle(499, 749, 249, 249);
                             rRec[9] = new Rectangle(749, 749, 249, 249);
 
-                            ViewAndLayoutItem oViewMine = ((ViewAndLayoutItem)(vi.AddChild("Speed gates-" + (icoord).ToString(), Kind.View, FolderType.No)));
+                            ViewAndLayoutItem oViewMine = (ViewAndLayoutItem)vi.AddChild("Speed gates-" + icoord.ToString(), Kind.View, FolderType.No);
                             oViewMine.Layout = rRec;
-                            ((Item)oViewMine).Properties["Created"] = DateTime.Now.ToLongDateString();
-                            ((Item)oViewMine).Properties["LandanixLayout"] = "xy11132122232431323334";
+                            oViewMine.Properties["Created"] = DateTime.Now.ToLongDateString();
+                            oViewMine.Properties["LandanixLayout"] = "xy11132122232431323334";
                             oViewMine.Save();
                             oOwner.PropertiesModified();
 
@@ -848,7 +843,7 @@ namespace CaltaTor.Client
                             {
                                 fWindow = ilWindows[0].FQID;
                             }
-                            EnvironmentManager.Instance.SendMessage(new VideoOS.Platform.Messaging.Message("SmartClient.MultiWindowCommand", new MultiWindowCommandData() { MultiWindowCommand = "SetViewInWindow", View = ((Item)oViewMine).FQID, Window = fWindow }));
+                            EnvironmentManager.Instance.SendMessage(new VideoOS.Platform.Messaging.Message("SmartClient.MultiWindowCommand", new MultiWindowCommandData() { MultiWindowCommand = "SetViewInWindow", View = oViewMine.FQID, Window = fWindow }));
                             break;
                         }
                     case 0: // Quad
@@ -863,10 +858,10 @@ namespace CaltaTor.Client
                             rRec[1] = new Rectangle(0, iGeometry, iGeometry, iGeometry);
                             rRec[2] = new Rectangle(iGeometry, 0, iGeometry, iGeometry);
                             rRec[3] = new Rectangle(iGeometry, iGeometry, iGeometry, iGeometry);
-                            ViewAndLayoutItem oViewMine = ((ViewAndLayoutItem)(vi.AddChild("DBM2X2", Kind.View, FolderType.No)));
+                            ViewAndLayoutItem oViewMine = (ViewAndLayoutItem)vi.AddChild("DBM2X2", Kind.View, FolderType.No);
                             oViewMine.Layout = rRec;
-                            ((Item)oViewMine).Properties["Created"] = DateTime.Now.ToLongDateString();
-                            ((Item)oViewMine).Properties["LandanixLayout"] = "xy11211222";
+                            oViewMine.Properties["Created"] = DateTime.Now.ToLongDateString();
+                            oViewMine.Properties["LandanixLayout"] = "xy11211222";
                             oViewMine.Save();
                             oOwner.PropertiesModified();
                             List<Item> ilWindows = Configuration.Instance.GetItemsByKind(VideoOS.Platform.Kind.Window);
@@ -875,7 +870,7 @@ namespace CaltaTor.Client
                             {
                                 fWindow = ilWindows[0].FQID;
                             }
-                            EnvironmentManager.Instance.SendMessage(new VideoOS.Platform.Messaging.Message("SmartClient.MultiWindowCommand", new MultiWindowCommandData() { MultiWindowCommand = "SetViewInWindow", View = ((Item)oViewMine).FQID, Window = fWindow }));
+                            EnvironmentManager.Instance.SendMessage(new VideoOS.Platform.Messaging.Message("SmartClient.MultiWindowCommand", new MultiWindowCommandData() { MultiWindowCommand = "SetViewInWindow", View = oViewMine.FQID, Window = fWindow }));
                             break;
                         }
                 }
@@ -887,12 +882,12 @@ namespace CaltaTor.Client
             if (m_currentView != null && comboClassName.SelectedItem != null)
             {
                 string sClassName = ((StringAndId)(comboClassName.SelectedItem)).sId;
-                ((Item)m_currentView).Properties.Remove("LandanixClassName");
-                ((Item)m_currentView).Properties.Add("LandanixClassName", sClassName);
+                m_currentView.Properties.Remove("LandanixClassName");
+                m_currentView.Properties.Add("LandanixClassName", sClassName);
                 if (comboPaneAdd.SelectedItem != null)
                 {
-                    ((Item)m_currentView).Properties.Remove("LandanixPaneId");
-                    ((Item)m_currentView).Properties.Add("LandanixPaneId", comboPaneAdd.SelectedItem.ToString());
+                    m_currentView.Properties.Remove("LandanixPaneId");
+                    m_currentView.Properties.Add("LandanixPaneId", comboPaneAdd.SelectedItem.ToString());
                     if (sClassName.Equals(AlarmeIxmerix.ClassName))
                     {
                         ComboBox[] comBoxs = { comboAlarmFilter1From, comboAlarmFilter1To, comboAlarmFilter2From, comboAlarmFilter2To };
@@ -901,15 +896,15 @@ namespace CaltaTor.Client
                             if (comBoxs[i].SelectedItem != null)
                             {
 
-                                ((Item)m_currentView).Properties[AlarmeIxmerix.keys[i]] = comBoxs[i].SelectedItem.ToString();
+                                m_currentView.Properties[AlarmeIxmerix.keys[i]] = comBoxs[i].SelectedItem.ToString();
                             }
                             else
                             {
-                                ((Item)m_currentView).Properties.Remove(AlarmeIxmerix.keys[i]);
+                                m_currentView.Properties.Remove(AlarmeIxmerix.keys[i]);
                             }
                         }
                     }
-                    ((Item)m_currentView).Properties["EnablePreset"] = checkEnablePresets.Checked.ToString();
+                    m_currentView.Properties["EnablePreset"] = checkEnablePresets.Checked.ToString();
                 }
                 m_currentView.Save();
                 EnvironmentManager.Instance.PostMessage(new VideoOS.Platform.Messaging.Message(PropertyChangeEvent.CMD, new PropertyChangeEvent() { sLandanixProperty = sClassName }));
@@ -926,7 +921,7 @@ namespace CaltaTor.Client
                 {
                     string sProperty;
                     int iItem;
-                    if (m_currentView != null && ((Item)m_currentView).Properties.TryGetValue(AlarmeIxmerix.keys[i], out sProperty) && sProperty != null
+                    if (m_currentView != null && m_currentView.Properties.TryGetValue(AlarmeIxmerix.keys[i], out sProperty) && sProperty != null
                         && int.TryParse(sProperty, out iItem))
                     {
                         comBoxs[i].SelectedIndex = iItem - 1;
