@@ -77,9 +77,9 @@ namespace CaltaTor
                 XmlDocument doc = new XmlDocument();
                 // Stored layout is <landanix><port>5712</port></landanix>.
                 node = doc.CreateElement("landanix");
-                XmlElement lastAssigned = doc.CreateElement("port");
-                lastAssigned.InnerText = nDefaultPort.ToString();
-                node.AppendChild(lastAssigned);
+                XmlElement nodePort = doc.CreateElement("port");
+                nodePort.InnerText = nDefaultPort.ToString();
+                node.AppendChild(nodePort);
                 Configuration.Instance.SaveOptionsConfiguration(CaltaTorId, true, node);
             }
         }

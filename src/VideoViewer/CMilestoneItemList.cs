@@ -70,7 +70,7 @@ namespace VideoViewer
                 }
             }
         }
-        int m_nFilterOffset;
+        int m_nFilterLength;
         FolderType m_folderType;
         int m_nMaxItemCount;
         private Item m_itemMatchingParent;
@@ -209,9 +209,9 @@ namespace VideoViewer
             try
             {
                 m_nMaxItemCount = nMaxItemCount;
-                m_nFilterOffset = strContain.Length;
+                m_nFilterLength = strContain.Length;
                
-                if(m_nFilterOffset>0)
+                if(m_nFilterLength>0)
                 {
                     this.recursiveElementsChildren(GetItemList(kind, itemParent), kind, strContain);
                 }

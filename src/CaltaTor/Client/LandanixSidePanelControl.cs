@@ -497,15 +497,15 @@ namespace CaltaTor.Client
             XmlNode xmlLandanix = Configuration.Instance.GetOptionsConfiguration(CaltaTorDefinition.CaltaTorId, true);
             if (xmlLandanix != null)
             {
-                foreach (XmlNode nodePorts in xmlLandanix.ChildNodes)
+                foreach (XmlNode nodeOption in xmlLandanix.ChildNodes)
                 {
-                    if (nodePorts.Name.Equals("port"))
+                    if (nodeOption.Name.Equals("port"))
                     { 
-                        iPort = int.Parse(nodePorts.InnerText);
+                        iPort = int.Parse(nodeOption.InnerText);
                     }
-                    else if (nodePorts.Name.Equals("TestInfo"))
+                    else if (nodeOption.Name.Equals("TestInfo"))
                     {
-                        checkBoxTest.Checked = bool.Parse(nodePorts.InnerText);
+                        checkBoxTest.Checked = bool.Parse(nodeOption.InnerText);
                     }
                 }
             }
@@ -520,7 +520,7 @@ namespace CaltaTor.Client
             {
                 if (op.FQID.Kind == Kind.View)
                 {                  
-                    int conte = 0;
+                    int nViews = 0;
                     foreach (ConfigItem oc in op.GetChildren())
                     {
                         GroupAndView gOAv = new GroupAndView();
@@ -528,9 +528,9 @@ namespace CaltaTor.Client
                         gOAv.sView = oc.Name;
 
                         comboViewGroup.Items.Add(gOAv);
-                        conte++;
+                        nViews++;
                     }
-                    if (conte == 0)
+                    if (nViews == 0)
                     {
                         bool bTotalAccessToGroup = true;
                         string st;
@@ -658,12 +658,12 @@ namespace CaltaTor.Client
                 textBoxLayoutName.Text = m_currentView.Name;
             }
         }
-        static ViewAndLayoutItem currentView;
+        static ViewAndLayoutItem walkingView;
         static System.Windows.Forms.Timer walkingTimer;
         static void OnTimerWalk(Object myObject, EventArgs myEventArgs)
         {
             walkingTimer.Stop();
-            if (indexWalking >= 0 && currentView != null && indexWalking < currentView.Layout.Length)
+            if (indexWalking >= 0 && walkingView != null && indexWalking < walkingView.Layout.Length)
             {
                 EnvironmentManager.Instance.SendMessage(new VideoOS.Platform.Messaging.Message(MessageId.SmartClient.SetSelectedViewItemCommand, new SetSelectedViewItemData() { LayoutIndex = indexWalking, MoveCommand = "Index" }));
             }
@@ -671,7 +671,7 @@ namespace CaltaTor.Client
             {
                 EnvironmentManager.Instance.SendMessage(new VideoOS.Platform.Messaging.Message(MessageId.SmartClient.SetSelectedViewItemCommand, new SetSelectedViewItemData() { LayoutIndex = 0, MoveCommand = "Deselect" }));
             }
-            if (currentView == null || ++indexWalking > currentView.Layout.Length)
+            if (walkingView == null || ++indexWalking > walkingView.Layout.Length)
             {
                 walkingTimer.Enabled = false;
                 indexWalking = -1;
@@ -685,7 +685,7 @@ namespace CaltaTor.Client
         {
             if (indexWalking < 0)
             {
-                currentView = m_currentView;
+                walkingView = m_currentView;
                 if (walkingTimer == null)
                 {
                     walkingTimer = new System.Windows.Forms.Timer();
@@ -947,17 +947,17 @@ namespace CaltaTor.Client
 
         private void SetXmlElement(XmlNode xmlLandanix, string nodeName, string nodeInnerText)
         {
-            foreach (XmlNode nodePorts in xmlLandanix.ChildNodes)
+            foreach (XmlNode nodeOption in xmlLandanix.ChildNodes)
             {
-                if (nodePorts.Name.Equals(nodeName))
+                if (nodeOption.Name.Equals(nodeName))
                 {
-                    nodePorts.InnerText = nodeInnerText;
+                    nodeOption.InnerText = nodeInnerText;
                     return;
                 }
             }
-            XmlElement xAlarms = xmlLandanix.OwnerDocument.CreateElement(nodeName);
-            xAlarms.InnerText = nodeInnerText;
-            xmlLandanix.AppendChild(xAlarms);
+            XmlElement xOption = xmlLandanix.OwnerDocument.CreateElement(nodeName);
+            xOption.InnerText = nodeInnerText;
+            xmlLandanix.AppendChild(xOption);
         }
 
         private void butApplyPort_Click(object sender, EventArgs e)
